@@ -40,7 +40,7 @@ namespace cz.belletix.isor.Frame
                 // Reset the authentication ticket
 
                 Authentication.Logout();
-                Response.Cookies.Remove("HeaderInfo");
+                Response.Cookies.Add(new HttpCookie("HeaderInfo") { Expires = DateTime.Now.AddYears(-1) });
 
                 // The new cookie is added only after Logout and the HeaderInfo removal, so that
                 // the administrator's ticket is not cleared with the old one.
@@ -61,7 +61,7 @@ namespace cz.belletix.isor.Frame
                 // A normal sign-out also drops this session from the application's list of
                 // logged-in users.
                 Authentication.Logout();
-                Response.Cookies.Remove("HeaderInfo");
+                Response.Cookies.Add(new HttpCookie("HeaderInfo") { Expires = DateTime.Now.AddYears(-1) });
 
                 cz.belletix.isor.Utils.Util.RemoveSessionLoggedUser(HttpContext.Current.ApplicationInstance.Application, HttpContext.Current.Session.SessionID); 
             }

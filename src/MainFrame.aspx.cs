@@ -14,7 +14,7 @@ using log4net;
 using System.Web.Services;
 using cz.belletix.isor.Utils;
 using cz.belletix.db;
-using Common.Services.Providing;
+using ParameterCollection = cz.belletix.db.ParameterCollection;
 
 namespace cz.belletix.isor.Frame
 {
@@ -359,7 +359,7 @@ namespace cz.belletix.isor.Frame
 
 			// pokud uzivatel neni aut., chovam se jako by byl z offline stranky
 			if (UserIdentity.Current == null)
-				cz.belletix.isor.Utils.WebFormLoginAut.LogInUser(this);
+				cz.belletix.isor.Frame.WebFormLoginAut.LogInUser(this);
 		}
 
 		public static string PgUrl
@@ -554,7 +554,7 @@ namespace cz.belletix.isor.Frame
 		{
 			try
 			{
-				string s = ((HtmlInputHidden)(mp.FindControl( "ContentPlaceHolder_Scroll:SaveScroll:__SAVESCROLLY" ))).Value;
+				string s = ((HtmlInputHidden)(mp.FindControl( "ContentPlaceHolder_Scroll$SaveScroll$__SAVESCROLLY" ))).Value;
 				// Session.Add overwrites an existing SCROLLY value, so only the last posted
 				// position is kept.
 				System.Web.HttpContext.Current.Session.Add( "SCROLLY", s );
@@ -579,7 +579,7 @@ namespace cz.belletix.isor.Frame
 			// removed.
 			if ( !string.IsNullOrEmpty( s ) && s != "0" )
 			{
-				((HtmlInputHidden)(mp.FindControl( "ContentPlaceHolder_Scroll:SaveScroll:__SAVESCROLLY" ))).Value = s;
+				((HtmlInputHidden)(mp.FindControl( "ContentPlaceHolder_Scroll$SaveScroll$__SAVESCROLLY" ))).Value = s;
 
 				//s je nastaveno null aby se nastavovala hodnota pro scroll Y jen v pripade
 				//kdy se tuto udalost submitnu do backu a pri tom se uz nenastavi hodnota
@@ -655,6 +655,7 @@ namespace cz.belletix.isor.Frame
 		/// </summary>
 		private void InitializeComponent()
 		{    
+			this.Load += new System.EventHandler(this.Page_Load);
 		}
 		#endregion
 

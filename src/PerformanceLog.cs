@@ -121,7 +121,7 @@ namespace cz.belletix.isor.Frame
 
         ParameterCollection pc = new ParameterCollection(aDb);
         pc.AddLong("ID", id);
-        pc.AddDateTime("C", aCode);
+        pc.AddString("C", aCode);
 
         aDb.ExecuteNonQuery(sql, pc);
       }

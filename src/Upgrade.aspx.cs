@@ -30,7 +30,7 @@ namespace cz.belletix.isor.Frame
             // Reaching this page signs the user out and removes the session from the logged-in
             // list, so nobody stays signed in during maintenance.
             Authentication.Logout();
-            Response.Cookies.Remove("HeaderInfo");
+            Response.Cookies.Add(new HttpCookie("HeaderInfo") { Expires = DateTime.Now.AddYears(-1) });
 
             cz.belletix.isor.Utils.Util.RemoveSessionLoggedUser(HttpContext.Current.ApplicationInstance.Application, HttpContext.Current.Session.SessionID); 
             

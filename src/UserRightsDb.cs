@@ -4,7 +4,7 @@ using System.Linq;
 using System.Data;
 using System.Data.Common;
 using cz.belletix.db;
-using MainPage;
+using static cz.belletix.isor.Frame.MainPage;
 using cz.belletix.isor.Utils;
 
 namespace cz.belletix.isor.Frame

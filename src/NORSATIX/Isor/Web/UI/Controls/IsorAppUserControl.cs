@@ -31,8 +31,8 @@ namespace NORSATIX.Isor.Web.UI.Controls
 
 		protected void PageLoad(bool CanBeSubpageOfPage)
 		{
-			Util.SetHistoryExtra("History_" + PageName);
-			Util.SetHistory("History_" + PageName, mMainFrame.GetParams().PgUrl);
+			SetHistoryExtra("History_" + PageName);
+			SetHistory("History_" + PageName, mMainFrame.GetParams().PgUrl);
 			if (!this.Page.IsPostBack)
 			{
 				if (CanBeSubpageOfPage)

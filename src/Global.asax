@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="cz.belletix.isor.Frame.Global" %>

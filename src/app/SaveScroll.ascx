@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<input type="hidden" id="__SAVESCROLLY" runat="server" />
