@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Xml.Linq;
 using cz.belletix.db;
 using Xunit;
 
@@ -93,16 +95,22 @@ namespace Frame.Tests
 	/// <summary>The seeded stand-in database, and an HttpContext like the frame's for in-process calls.</summary>
 	public static class Data
 	{
+		public static readonly string WebRoot = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/"));
 		private static readonly string connectionString;
 
-		/// <summary>This process is set up as the web application /frame on src/, so that System.Web reads its Web.config.</summary>
+		/// <summary>
+		/// Joins the program as the web application /frame on src/ with its Web.config's connection string
+		/// (Mono reads no Web.config outside a web server).
+		/// </summary>
 		static Data()
 		{
-			string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/"));
 			AppDomain.CurrentDomain.SetData(".appVPath", "/frame");
-			AppDomain.CurrentDomain.SetData(".appPath", root);
-			connectionString = ConfigurationManager.ConnectionStrings["Isor"].ConnectionString;
+			AppDomain.CurrentDomain.SetData(".appPath", WebRoot);
+			XElement config = XElement.Load(WebRoot + "Web.config");
+			connectionString = (string)config.Descendants("add").First(e => (string)e.Attribute("name") == "Isor").Attribute("connectionString");
+			ConfigurationManager.ConnectionStrings.Add(new ConnectionStringSettings("Isor", connectionString));
 			cz.belletix.isor.Frame.Db.InitConnectionString();
+
 		}
 
 		public static DBLib Open()

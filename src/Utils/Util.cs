@@ -20,14 +20,18 @@ namespace cz.belletix.isor.Utils
 		/// <summary>The text made safe inside a JavaScript '…' literal.</summary>
 		public static string ConvertStringForJS(string text)
 		{
-			return (text ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"")
-				.Replace("\r", "\\r").Replace("\n", "\\n").Replace("</", "<\\/");
+			return EscapeQuotesAndLines((text ?? string.Empty).Replace("\\", "\\\\"));
 		}
 
-		/// <summary>An alert shown once the page has loaded, for pages without the master.</summary>
+		private static string EscapeQuotesAndLines(string text)
+		{
+			return text.Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("</", "<\\/");
+		}
+
+		/// <summary>An alert shown once the page has loaded, for pages without the master; the caller doubles backslashes itself.</summary>
 		public static void Alert(Page page, string text)
 		{
-			page.ClientScript.RegisterStartupScript(page.GetType(), "Alert", "alert('" + ConvertStringForJS(text) + "');", true);
+			page.ClientScript.RegisterStartupScript(page.GetType(), "Alert", "alert('" + EscapeQuotesAndLines(text) + "');", true);
 		}
 
 		/// <summary>False for a request without a User-Agent and for Internet Explorer before version 8.</summary>
