@@ -41,7 +41,7 @@ start_db() {
 }
 
 start_web() {
-  mkdir -p "$RUN/nginx" "$RUN/mail"
+  mkdir -p "$RUN/nginx" /tmp/frame-mail
   fastcgi-mono-server4 --applications=/frame:"$ROOT/src" --socket=tcp:127.0.0.1:$FCGI_PORT \
     >"$RUN/fastcgi.log" 2>&1 &
   echo $! > "$RUN/fastcgi.pid"
@@ -75,7 +75,7 @@ CONF
 start() {
   install
   stop
-  dotnet build src/Frame.csproj -nologo -v q
+  dotnet build examples/Example/Example.csproj -nologo -v q
   start_db
   start_web
 }

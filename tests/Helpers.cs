@@ -39,12 +39,12 @@ namespace Frame.Tests
 	{
 		public static readonly string Base = Environment.GetEnvironmentVariable("FRAME_URL") ?? "http://127.0.0.1:8088/frame";
 		public readonly CookieContainer Cookies = new CookieContainer();
-		private readonly HttpClient http;
+		public readonly HttpClient Http;
 
 		public Browser(string userAgent = "Mozilla/5.0 (X11; Linux x86_64) Chrome/120.0")
 		{
-			http = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false });
-			http.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", userAgent);
+			Http = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false });
+			Http.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", userAgent);
 		}
 
 		public Response Send(string path, Dictionary<string, string> form = null, params string[] headers)
@@ -55,7 +55,7 @@ namespace Frame.Tests
 				request.Content = new FormUrlEncodedContent(form);
 			for (int i = 0; i < headers.Length; i += 2)
 				request.Headers.TryAddWithoutValidation(headers[i], headers[i + 1]);
-			HttpResponseMessage message = http.SendAsync(request).Result;
+			HttpResponseMessage message = Http.SendAsync(request).Result;
 			return new Response
 			{
 				Status = message.StatusCode,

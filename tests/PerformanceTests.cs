@@ -9,7 +9,7 @@ using Xunit;
 namespace Frame.Tests
 {
 	/// <summary>Performance logging of frame requests and ClientTimeLogService, over HTTP.</summary>
-	public class PerformanceTests
+	public class PerformanceTests : IClassFixture<ProbeModule>
 	{
 		/// <summary>Sets the appSetting LoggingPerformance in Web.config; the frame restarts on the change.</summary>
 		private static void SetLogging(string value)
@@ -59,6 +59,7 @@ namespace Frame.Tests
 
 				Assert.Equal("Y", browser.Get("ClientTimeLogService.ashx?id=" + id + "&ClientTime=2026/12/13/8/9/11").Body);
 				Assert.Equal(new DateTime(2026, 12, 13, 8, 9, 11), Row(id)["CLIENTRESPONSE"]);
+				Assert.Equal("X1", Row(LogId(browser.Get(ProbeModule.Url + "&Case=extra")))["EXTRACODE"]);
 				Assert.Equal("Y", browser.Get("ClientTimeLogService.ashx?id=999999&ClientTime=2026/12/13/8/9/11").Body);
 				Assert.Null(Row("999999"));
 			}

@@ -8,7 +8,10 @@ namespace cz.belletix.isor.Utils
 {
 	public static class Mail
 	{
-		/// <summary>Sends the mail to the user's address in RM_USER through Web.config's mailSettings; false with the exception on failure.</summary>
+		/// <summary>
+		/// Sends the mail to the user's address in RM_USER through Web.config's mailSettings (its delivery method set here too,
+		/// as Mono's SmtpClient does not take it); false with the exception on failure.
+		/// </summary>
 		public static bool SendEmail(DBLib db, string subject, string message, long userId, out Exception exception)
 		{
 			exception = null;
@@ -21,7 +24,7 @@ namespace cz.belletix.isor.Utils
 					throw new ArgumentException("Uživatel " + userId + " nemá e-mailovou adresu.");
 
 				SmtpSection smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
-				using (SmtpClient client = new SmtpClient())
+				using (SmtpClient client = new SmtpClient { DeliveryMethod = smtp.DeliveryMethod, PickupDirectoryLocation = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation })
 				using (MailMessage mail = new MailMessage(smtp.From, address, subject, message))
 					client.Send(mail);
 				return true;
