@@ -17,15 +17,24 @@ namespace cz.belletix.db
 			this.connectionString = connectionString;
 		}
 
+		/// <summary>The connection, opened in Oracle mode on first use.</summary>
+		private MySqlConnection Connection
+		{
+			get
+			{
+				if (connection == null)
+				{
+					connection = new MySqlConnection(connectionString);
+					connection.Open();
+					new MySqlCommand("SET SESSION sql_mode = 'ORACLE'", connection).ExecuteNonQuery();
+				}
+				return connection;
+			}
+		}
+
 		private MySqlCommand Command(string sql, ParameterCollection pars)
 		{
-			if (connection == null)
-			{
-				connection = new MySqlConnection(connectionString);
-				connection.Open();
-				new MySqlCommand("SET SESSION sql_mode = 'ORACLE'", connection).ExecuteNonQuery();
-			}
-			MySqlCommand cmd = new MySqlCommand(SqlRewriter.Rewrite(sql), connection, transaction);
+			MySqlCommand cmd = new MySqlCommand(SqlRewriter.Rewrite(sql), Connection, transaction);
 			if (pars != null)
 				cmd.Parameters.AddRange(pars.ToArray());
 			return cmd;
@@ -71,8 +80,7 @@ namespace cz.belletix.db
 		{
 			if (transaction != null)
 				return false;
-			Command("SELECT 1", null).Dispose();
-			transaction = connection.BeginTransaction();
+			transaction = Connection.BeginTransaction();
 			return true;
 		}
 
