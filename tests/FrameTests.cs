@@ -12,13 +12,6 @@ namespace Frame.Tests
 	{
 		private const string Frame = "/frame/app/MainFrame.aspx";
 
-		private static Browser SignedIn(string user = "novak", string password = "heslo1")
-		{
-			var browser = new Browser();
-			Assert.Equal(HttpStatusCode.Found, browser.SignIn(user, password).Status);
-			return browser;
-		}
-
 		[Theory]
 		[InlineData("", "", "Zadejte uživatelské jméno.</li><li>Zadejte heslo.")]
 		[InlineData("nikdo", "heslo1", "alert('Uživatel neexistuje.')")]
@@ -55,7 +48,7 @@ namespace Frame.Tests
 		[Fact]
 		public void Main_frame_shows_tabs_menu_user_and_title()
 		{
-			var browser = SignedIn();
+			var browser = Browser.SignedIn();
 			string page = browser.Get("app/MainFrame.aspx").Body;
 
 			Assert.Contains("<title>RB - 1.0</title>", page);
@@ -70,7 +63,7 @@ namespace Frame.Tests
 
 			Assert.Equal(new[] { "MS" }, Tabs(browser.Get("app/MainFrame.aspx?IdTab=DM").Body, "class=\"active\""));
 			Assert.Equal(new[] { "ESSK" }, Tabs(browser.Get("app/MainFrame.aspx?IdTab=SG").Body, "class=\"active\""));
-			Assert.Equal(new[] { "ESS", "RCB", "ESSK", "MS", "ADMIN" }, Tabs(SignedIn("admin", "admin1").Get("app/MainFrame.aspx").Body));
+			Assert.Equal(new[] { "ESS", "RCB", "ESSK", "MS", "ADMIN" }, Tabs(Browser.SignedIn("admin", "admin1").Get("app/MainFrame.aspx").Body));
 		}
 
 		private static string[] Tabs(string page, string attribute = "")
@@ -85,7 +78,7 @@ namespace Frame.Tests
 			{
 				Data.Execute("INSERT INTO RM_MAINTENANCE VALUES ('Záloha', 4, TIMESTAMP'2999-01-05 08:00:00', TIMESTAMP'2999-01-05 10:30:00')");
 				Assert.Contains("Plánovaná údržba systému.&nbsp;&nbsp;Důvod: Záloha.&nbsp;&nbsp;Od: 5.1.2999 08:00.&nbsp;&nbsp;Do: 5.1.2999 10:30.&nbsp;&nbsp;Nastavil: Správce Adam.",
-					SignedIn().Get("app/MainFrame.aspx").Body);
+					Browser.SignedIn().Get("app/MainFrame.aspx").Body);
 			}
 			finally
 			{
@@ -96,7 +89,7 @@ namespace Frame.Tests
 		[Fact]
 		public void Modules_load_by_right_and_keep_the_scroll()
 		{
-			var browser = SignedIn();
+			var browser = Browser.SignedIn();
 			string missing = browser.Get("app/MainFrame.aspx?IdTab=ESS&PgUrl=Ess/Missing.ascx").Body;
 			Assert.Contains("Stránku se nepodařilo načíst: <span id=\"ctl00_c_c_Label_Msg\">The file '/frame/app/Ess/Missing.ascx' does not exist.</span>", missing);
 			Assert.Contains("title=\"Ess/Missing.ascx\" class=\"identform\">FID 2</span>", missing);
@@ -118,7 +111,7 @@ namespace Frame.Tests
 		[Fact]
 		public void Sign_out_removes_the_ticket_and_header_info()
 		{
-			var browser = SignedIn();
+			var browser = Browser.SignedIn();
 			browser.Cookies.Add(new Uri(Browser.Base), new Cookie("HeaderInfo", "IdSelFolder=100"));
 			var response = browser.Get("app/Logout.aspx");
 
@@ -130,7 +123,7 @@ namespace Frame.Tests
 		[Fact]
 		public void Maintenance_now_sends_sign_in_and_frame_to_the_upgrade_page()
 		{
-			var browser = SignedIn();
+			var browser = Browser.SignedIn();
 			try
 			{
 				Data.Execute("INSERT INTO RM_MAINTENANCE VALUES ('Výměna serveru' || CHR(13) || 'Záloha dat', 4, SYSDATE - INTERVAL 1 HOUR, SYSDATE + INTERVAL 1 HOUR)");
@@ -151,7 +144,7 @@ namespace Frame.Tests
 		[Fact]
 		public void Unhandled_error_is_logged_and_ends_on_the_error_page()
 		{
-			var browser = SignedIn();
+			var browser = Browser.SignedIn();
 			var response = browser.Get("app/MainFrame.aspx?IdTab=NONE");
 			Assert.StartsWith("/frame/pub/GenericError.aspx", response.Location);
 

@@ -21,8 +21,7 @@ namespace Frame.Tests
 		[Fact]
 		public void Header_shows_the_selected_folder_and_partner()
 		{
-			var browser = new Browser();
-			browser.SignIn("novak", "heslo1");
+			var browser = Browser.SignedIn();
 
 			var folder = Frame(browser, "IdSelFolder=100");
 			Assert.Contains(Line("Složka:", "Úvěr Novák") + Line("Stav:", "Otevřená") + Line("Založeno:", "5.3.2024") + Line("Uzavřeno:", ""), folder.Body);
@@ -52,8 +51,7 @@ namespace Frame.Tests
 		[Fact]
 		public void Subject_directory_data_update_the_partner_once()
 		{
-			var browser = new Browser();
-			browser.SignIn("novak", "heslo1");
+			var browser = Browser.SignedIn();
 			try
 			{
 				const string alert = "var txt = 'Informace o partnerovi byly aktualizovány';";

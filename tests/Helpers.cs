@@ -85,6 +85,14 @@ namespace Frame.Tests
 			return Send(path, form);
 		}
 
+		/// <summary>A browser signed in by password.</summary>
+		public static Browser SignedIn(string user = "novak", string password = "heslo1")
+		{
+			var browser = new Browser();
+			Assert.Equal(HttpStatusCode.Found, browser.SignIn(user, password).Status);
+			return browser;
+		}
+
 		public Response SignIn(string user, string password, string query = "")
 		{
 			string path = "pub/WebFormLogin2.aspx" + query;

@@ -77,13 +77,6 @@ void Page_Load(object sender, EventArgs e)
 		private const string Example = "app/MainFrame.aspx?IdTab=ESS&PgUrl=Ess/Example.ascx";
 		private const string FrameUrl = "/frame/app/MainFrame.aspx";
 
-		private static Browser SignedIn()
-		{
-			var browser = new Browser();
-			browser.SignIn("novak", "heslo1");
-			return browser;
-		}
-
 		private static string[] History(Response page)
 		{
 			return Regex.Matches(page.Body, "<a id=\"ctl00_hl_history_\\d\"( href=\"([^\"]*)\"| class=\"aspNetDisabled\")?>([^<]*)</a>").Cast<Match>()
@@ -93,7 +86,7 @@ void Page_Load(object sender, EventArgs e)
 		[Fact]
 		public void Example_module_shows_its_title_and_enters_the_history()
 		{
-			var browser = SignedIn();
+			var browser = Browser.SignedIn();
 			Assert.Contains("<h1><span id=\"ctl00_c_c_Label_Title\">Příklad modulu</span></h1>", browser.Get(Example).Body);
 
 			Assert.Equal(new[] { "History_Example" }, History(browser.Get(Example)));
@@ -116,7 +109,7 @@ void Page_Load(object sender, EventArgs e)
 		[Fact]
 		public void Module_api_calls_work_inside_the_frame()
 		{
-			var browser = SignedIn();
+			var browser = Browser.SignedIn();
 			var calls = browser.Get(ProbeModule.Url + "&Case=calls");
 			Assert.Equal(new[]
 			{
@@ -145,7 +138,7 @@ void Page_Load(object sender, EventArgs e)
 		[Fact]
 		public void Module_redirects_to_partner_search_and_back_to_the_referrer()
 		{
-			var browser = SignedIn();
+			var browser = Browser.SignedIn();
 			string search = FrameUrl + "?IdTab=ESS&PgUrl=RcbCorp/PartnerSearch.ascx&SearchType=P";
 			Assert.Equal(search, browser.Get(ProbeModule.Url + "&Case=rcb").Location);
 			Assert.Contains("var txt = 'Nejprve je třeba vybrat partnera!';", browser.Get("app/MainFrame.aspx").Body);

@@ -38,8 +38,7 @@ namespace Frame.Tests
 		[Fact]
 		public void Frame_requests_and_client_times_are_logged_when_switched_on()
 		{
-			var browser = new Browser();
-			browser.SignIn("novak", "heslo1");
+			var browser = Browser.SignedIn();
 			Assert.Equal("", LogId(browser.Get("app/MainFrame.aspx")));
 			Assert.Equal("NOT", browser.Get("ClientTimeLogService.ashx?id=1&ClientTime=2026/1/2/3/4/5").Body);
 			try
