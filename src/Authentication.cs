@@ -41,7 +41,7 @@ namespace cz.belletix.isor.Frame
                 // problem s desifrovanim ticketu
                 return;
             }
-            if (ft == null)
+            if (ft == null || ft.Expired)
             {
                 return;
             }

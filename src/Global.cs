@@ -73,7 +73,8 @@ namespace cz.belletix.isor.Frame
 			
 			if (System.Configuration.ConfigurationManager.AppSettings["CustomErrors"] == null || System.Configuration.ConfigurationManager.AppSettings["CustomErrors"].ToUpper() != "OFF")
 			{
-				Session["ErrorInfo"] = GetErrorInfo(exception);
+				if (Context.Session != null)
+					Session["ErrorInfo"] = GetErrorInfo(exception);
 				Response.Redirect(Request.ApplicationPath + "/pub/GenericError.aspx?IdTab=" + idTab, false);
 			}
 		}

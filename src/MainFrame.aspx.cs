@@ -498,7 +498,7 @@ namespace cz.belletix.isor.Frame
 					Session["ShowIdentForm"] = ConfigurationManager.AppSettings["ShowIdentForm"];
 				}
 
-				if ( Session["ShowIdentForm"].ToString() == "1" )
+				if ( Convert.ToString( Session["ShowIdentForm"] ) == "1" )
 				{
 					MasterPage().ShowIdentForm( isAllowedPage, originalUrl );
 				}

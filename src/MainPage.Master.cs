@@ -192,9 +192,12 @@ namespace cz.belletix.isor.Frame
 			//najit v dtTabs omu URL ID ... a naplnit kota do linkActiveModule
 			int index;
 			DataRow drTab = FindTab(urlPars.IdTab, out index);
-			linkActiveModule.NavigateUrl = string.Format("MainFrame.aspx?IdTab={0}&PgUrl={1}&{2}&{3}&{4}", drTab["IdTab"], drTab["DefaultPage"], drTab["UrlParams"],
-				GetInvokedFromMenuParamString(), GetInvokedFromHeaderParamString());
-			linkActiveModule.Text = (string)drTab["Name"];
+			if (drTab != null)
+			{
+				linkActiveModule.NavigateUrl = string.Format("MainFrame.aspx?IdTab={0}&PgUrl={1}&{2}&{3}&{4}", drTab["IdTab"], drTab["DefaultPage"], drTab["UrlParams"],
+					GetInvokedFromMenuParamString(), GetInvokedFromHeaderParamString());
+				linkActiveModule.Text = (string)drTab["Name"];
+			}
 
 			if (!Page.IsPostBack && IsPageInvokedFromMenu())
 			{
@@ -963,7 +966,7 @@ namespace cz.belletix.isor.Frame
              var idkoncernovylimit = db.GetLongResult(sql1, pm);
 
              //find "Regisrt Smluv" in koncernovy limit
-             var sql2 = @"SELECT COUNT(1)
+             var sql2 = @"SELECT COUNT(PD.IDPARTNER)
 								  FROM ID_CORPLIMITPARTNERREL R 
                                   LEFT JOIN RM_PARTNERDETAIL PD ON (PD.IDPARTNER = R.IDPARTNER AND @NOW BETWEEN PD.VALIDFROM AND PD.VALIDTO AND PD.REGISTR_SMLUV = 'Y') 
 								  WHERE R.IDDOCUMENTITEM = @IDDI 

@@ -47,7 +47,7 @@ namespace cz.belletix.isor.Frame
 
 		public bool WillBeMaintenanced(DBLib DB)
 		{
-			const string SQL = @"SELECT M.REASON as Reason, U.SURNAME || ' ' || U.FIRSTNAME as UserName,       TO_CHAR(VALIDFROM, 'fmDD.MM.YYYY') || ' ' || TO_CHAR(VALIDFROM, 'HH24:MI') as ValidFrom,		TO_CHAR(VALIDTO, 'fmDD.MM.YYYY') || ' ' ||TO_CHAR(VALIDTO, 'HH24:MI') as ValidTo  FROM RM_MAINTENANCE M JOIN RM_USER U ON (M.IDUSERSETTEDBY = U.IDUSER) WHERE @NOW < VALIDFROM";
+			const string SQL = @"SELECT M.REASON as Reason, U.SURNAME || ' ' || U.FIRSTNAME as UserName,       TO_CHAR(VALIDFROM, 'fmDD.MM.YYYY') || ' ' || TO_CHAR(VALIDFROM, 'HH24:MI') as ValidFrom,		TO_CHAR(VALIDTO, 'fmDD.MM.YYYY') || ' ' ||TO_CHAR(VALIDTO, 'HH24:MI') as ValidTo  FROM RM_MAINTENANCE M JOIN RM_USER U ON (M.IDUSERSETTEDBY = U.IDUSER) WHERE @NOW < VALIDFROM ORDER BY M.VALIDFROM";
 			ParameterCollection pc = new ParameterCollection(DB);
 			pc.AddDateTime("NOW", DateTime.Now);
 			DataTable dt = DB.GetDataTable(SQL, pc);

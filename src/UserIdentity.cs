@@ -68,7 +68,7 @@ namespace cz.belletix.isor.Frame
 					return this.Name;
 				}
 				DataRow dr = GetUser(Db.GetConnectionDB(), IdAdminUser);
-				return string.Format("{0} ({1} {2})", this.Name, dr["SurName"], dr["FirstName"]);
+				return dr == null ? this.Name : string.Format("{0} ({1} {2})", this.Name, dr["SurName"], dr["FirstName"]);
 			}
 		}
 

@@ -8,7 +8,7 @@ using Xunit;
 namespace Frame.Tests
 {
 	/// <summary>The jobs of the started frame, over HTTP as a browser uses them.</summary>
-	public class FrameTests
+	public class FrameTests : IClassFixture<ProbeModule>
 	{
 		private const string Frame = "/frame/app/MainFrame.aspx";
 
@@ -43,6 +43,11 @@ namespace Frame.Tests
 			var oldIe = new Browser("Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1)");
 			Assert.Equal("/frame/pub/RequiredBrowser.aspx", oldIe.Get("pub/WebFormLogin2.aspx").Location);
 			Assert.Contains("Váš prohlížeč není podporován.", oldIe.Get("pub/RequiredBrowser.aspx").Body);
+
+			var expired = new Browser();
+			expired.GetTicket("new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(new FormsAuthenticationTicket(1, \"Novák Jan\", " +
+				"DateTime.Now.AddHours(-2), DateTime.Now.AddHours(-1), false, \"1,cs-CZ,1,1,1,-1,CZA\\\\novak\")))");
+			Assert.StartsWith("/frame/pub/WebFormLogin2.aspx?ReturnUrl=", expired.Get("app/MainFrame.aspx").Location);
 		}
 
 		[Fact]
@@ -63,6 +68,9 @@ namespace Frame.Tests
 
 			Assert.Equal(new[] { "MS" }, Tabs(browser.Get("app/MainFrame.aspx?IdTab=DM").Body, "class=\"active\""));
 			Assert.Equal(new[] { "ESSK" }, Tabs(browser.Get("app/MainFrame.aspx?IdTab=SG").Body, "class=\"active\""));
+			string unknownTab = browser.Get("app/MainFrame.aspx?IdTab=NONE").Body;
+			Assert.Empty(Tabs(unknownTab, "class=\"active\""));
+			Assert.Contains("href=\"Logout.aspx\">Novák Jan</a>", unknownTab);
 			Assert.Equal(new[] { "ESS", "RCB", "ESSK", "MS", "ADMIN" }, Tabs(Browser.SignedIn("admin", "admin1").Get("app/MainFrame.aspx").Body));
 		}
 
@@ -106,6 +114,19 @@ namespace Frame.Tests
 			Assert.Contains("onload=\"restoreScroll();\"", back);
 			Assert.Contains("id=\"ctl00_ContentPlaceHolder_Scroll_SaveScroll___SAVESCROLLY\" type=\"hidden\" value=\"350\"", back);
 			Assert.DoesNotContain("restoreScroll();", browser.Get(path).Body);
+
+			string config = Data.Config;
+			try
+			{
+				Data.Config = Regex.Replace(config, "<add key=\"ShowIdentForm\"[^>]*>", "");
+				string example = browser.Get("app/MainFrame.aspx?IdTab=ESS&PgUrl=Ess/Example.ascx").Body;
+				Assert.Contains("Příklad modulu", example);
+				Assert.DoesNotContain("FID", example);
+			}
+			finally
+			{
+				Data.Config = config;
+			}
 		}
 
 		[Fact]
@@ -145,14 +166,14 @@ namespace Frame.Tests
 		public void Unhandled_error_is_logged_and_ends_on_the_error_page()
 		{
 			var browser = Browser.SignedIn();
-			var response = browser.Get("app/MainFrame.aspx?IdTab=NONE");
+			var response = browser.Get(ProbeModule.Url + "&Case=error");
 			Assert.StartsWith("/frame/pub/GenericError.aspx", response.Location);
 
 			string page = browser.Get(response.Location).Body;
 			Assert.Contains("<a id=\"HyperLink_OK\" href=\"/frame/app/MainFrame.aspx?IdTab=\">", page);
-			Assert.Contains("href=\"javascript:alert(&#39;Object reference not set to an instance of an object\\r\\nRequest path: /frame/app/MainFrame.aspx", page);
+			Assert.Contains("href=\"javascript:alert(&#39;Chyba modulu\\r\\nRequest path: /frame/app/MainFrame.aspx?PgUrl=Ess/Other.ascx", page);
 			string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../run/frame.log"));
-			Assert.Contains("ERROR cz.belletix.isor.Frame.Global Url=" + Browser.Base + "/app/MainFrame.aspx?IdTab=NONE User=Novák Jan Host=127.0.0.1", log);
+			Assert.Contains("ERROR cz.belletix.isor.Frame.Global Url=" + Browser.Base + "/" + ProbeModule.Url + "&Case=error User=Novák Jan Host=127.0.0.1", log);
 		}
 	}
 }

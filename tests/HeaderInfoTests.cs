@@ -32,7 +32,16 @@ namespace Frame.Tests
 
 			string corporate = Frame(browser, "IdSelFolder=101").Body;
 			Assert.Contains("<div id=\"partnerinfo\"><div><span>Název:&nbsp;</span><span class=\"maininfovaluespec\">Skupina&nbsp;Gama&nbsp;holding&nbsp;</span></div>" + Line("Registr smluv:", "Ano") + "</div>", corporate);
-			Assert.Contains(Line("Registr smluv:", "Ano"), Frame(browser, "IdSelFolder=102").Body);
+			Assert.Contains(Line("Registr smluv:", "Ne"), Frame(browser, "IdSelFolder=102").Body);
+			try
+			{
+				Data.Execute("INSERT INTO ID_CORPLIMITPARTNERREL VALUES (3001, 503, 2, DATE'2000-01-01', DATE'2999-12-31')");
+				Assert.Contains(Line("Registr smluv:", "Ano"), Frame(browser, "IdSelFolder=102").Body);
+			}
+			finally
+			{
+				Data.Execute("DELETE FROM ID_CORPLIMITPARTNERREL WHERE IDPARTNER = 503");
+			}
 
 			string merged = Frame(browser, "IdSelPartner=501").Body;
 			Assert.Contains("<img src=\"/frame/images/i_cross.gif\" alt=\"Neaktivní partner, fúze akceptována 30.6.2025\"", merged);

@@ -93,6 +93,24 @@ namespace Frame.Tests
 			return browser;
 		}
 
+		/// <summary>
+		/// Gets the ticket cookie that the given expression makes. Mono's tickets are bound to the application
+		/// instance, so the ticket is made by a page of the started frame, written for this request.
+		/// </summary>
+		public Response GetTicket(string cookie)
+		{
+			string page = Path.Combine(Data.WebRoot, "pub", "TestTicket.aspx");
+			File.WriteAllText(page, "<%@ Page Language=\"C#\" %><% Response.Cookies.Add(" + cookie + "); %>");
+			try
+			{
+				return Get("pub/TestTicket.aspx");
+			}
+			finally
+			{
+				File.Delete(page);
+			}
+		}
+
 		public Response SignIn(string user, string password, string query = "")
 		{
 			string path = "pub/WebFormLogin2.aspx" + query;
@@ -119,6 +137,17 @@ namespace Frame.Tests
 			ConfigurationManager.ConnectionStrings.Add(new ConnectionStringSettings("Isor", connectionString));
 			cz.belletix.isor.Frame.Db.InitConnectionString();
 
+		}
+
+		/// <summary>The frame's Web.config; the frame restarts when it is written.</summary>
+		public static string Config
+		{
+			get { return File.ReadAllText(WebRoot + "Web.config"); }
+			set
+			{
+				File.WriteAllText(WebRoot + "Web.config", value);
+				System.Threading.Thread.Sleep(3000);
+			}
 		}
 
 		public static DBLib Open()

@@ -41,6 +41,7 @@ void Page_Load(object sender, EventArgs e)
 		case ""folder"": mMainFrame.IdSelFolder = 100; Out(mMainFrame.IdSelFolder); AsyncAlertAndRedirect(""redirect1"", ""x.aspx""); break;
 		case ""referrer"": if (IsPostBack) mMainFrame.GoToReferrer(); else mMainFrame.SaveReferrer(); break;
 		case ""extra"": PerformanceLog.SaveExtraCode(Db.GetConnectionDB(), ""X1""); break;
+		case ""error"": throw new InvalidOperationException(""Chyba modulu"");
 		case ""calls"":
 			Out(MainFrame.GetDefaultSubsystemUrl(MainFrame.SUBSYSTEM_ESS));
 			Session[""FblPartnerCnt""] = 3;

@@ -14,9 +14,7 @@ namespace Frame.Tests
 		/// <summary>Sets the appSetting LoggingPerformance in Web.config; the frame restarts on the change.</summary>
 		private static void SetLogging(string value)
 		{
-			string path = Data.WebRoot + "Web.config";
-			File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "(key=\"LoggingPerformance\" value=\")\\d", "${1}" + value));
-			Thread.Sleep(3000);
+			Data.Config = Regex.Replace(Data.Config, "(key=\"LoggingPerformance\" value=\")\\d", "${1}" + value);
 		}
 
 		private static DataRow Row(string id)

@@ -30,21 +30,10 @@ namespace Frame.Tests
 			Assert.Contains("Svoboda Petr", frame.Get("app/MainFrame.aspx").Body);
 		}
 
-		/// <summary>What the module that starts impersonation does: administrator 4 acts as user 1. Mono's tickets are
-		/// bound to the application instance, so the ticket is made by a page of the started frame.</summary>
+		/// <summary>What the module that starts impersonation does: administrator 4 acts as user 1.</summary>
 		private static void StartImpersonation(Browser browser)
 		{
-			string page = Path.Combine(Data.WebRoot, "app", "TestImpersonation.aspx");
-			File.WriteAllText(page, "<%@ Page Language=\"C#\" %><% Response.Cookies.Add(cz.belletix.isor.Frame.Authentication" +
-				".CreateAuthenticationTicket(1, \"Novák Jan\", \"cs-CZ\", 1, 1, 1, 4, \"CZA\\\\admin\")); %>");
-			try
-			{
-				Assert.NotNull(browser.Get("app/TestImpersonation.aspx").Cookie(".ISORAUTH"));
-			}
-			finally
-			{
-				File.Delete(page);
-			}
+			Assert.NotNull(browser.GetTicket("cz.belletix.isor.Frame.Authentication.CreateAuthenticationTicket(1, \"Novák Jan\", \"cs-CZ\", 1, 1, 1, 4, \"CZA\\\\admin\")").Cookie(".ISORAUTH"));
 		}
 
 		[Fact]
