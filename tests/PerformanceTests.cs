@@ -1,8 +1,6 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using cz.belletix.db;
 using Xunit;
 
