@@ -189,18 +189,18 @@ namespace cz.belletix.isor.Frame
                 if (stReturnUrl != string.Empty)
                 {
                     navigateUrl = stReturnUrl;
-                    Uri stUrlReferrer = HttpContext.Current.Request.UrlReferrer;
-                    if (stUrlReferrer != null)
+                    Uri urlReferrer = HttpContext.Current.Request.UrlReferrer;
+                    if (urlReferrer != null)
                     {
                         if (lcPreviousScreenName == null)
                         {
-                            navigateUrl = stUrlReferrer.PathAndQuery;
+                            navigateUrl = urlReferrer.PathAndQuery;
                         }
                         else
                         {
                             if (HttpContext.Current.Server.UrlDecode(navigateUrl).IndexOf(lcPreviousScreenName) == -1)
                             {
-                                navigateUrl = stUrlReferrer.PathAndQuery;
+                                navigateUrl = urlReferrer.PathAndQuery;
                             }
                         }
                     }

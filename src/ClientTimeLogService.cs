@@ -25,9 +25,9 @@ namespace cz.belletix.isor.Frame
                 mClientTime = HttpContext.Current.Request.Params["ClientTime"];
 
                 // string DateTime.ToString() spravne zpravoduje jen s locale EN-us. (Poradi Rok, Mesic - dle nastaveni uzivatele se to muze prohodit). 
-                string[] stToPvt = mClientTime.ToString().Split('/');
-                DateTime d = new DateTime(Convert.ToInt32(stToPvt[0]),Convert.ToInt32(stToPvt[1]),Convert.ToInt32(stToPvt[2]), 
-                                            Convert.ToInt32(stToPvt[3]), Convert.ToInt32(stToPvt[4]), Convert.ToInt32(stToPvt[5]));
+                string[] timeParts = mClientTime.ToString().Split('/');
+                DateTime d = new DateTime(Convert.ToInt32(timeParts[0]),Convert.ToInt32(timeParts[1]),Convert.ToInt32(timeParts[2]), 
+                                            Convert.ToInt32(timeParts[3]), Convert.ToInt32(timeParts[4]), Convert.ToInt32(timeParts[5]));
 
                 long id = cz.belletix.isor.Frame.PerformanceLog.SaveClientResponse(Db.GetConnectionDB(), Convert.ToInt64(mIdLog), d);
                 context.Response.Write(id == Convert.ToInt64(mIdLog) ? "Y" : "N");

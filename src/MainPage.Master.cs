@@ -264,13 +264,13 @@ namespace cz.belletix.isor.Frame
 			if (rowView == null)
 				return;
 
-			var plTab = e.Item.FindControl("ltTab") as Literal;
-			if (plTab == null)
+			var ltTab = e.Item.FindControl("ltTab") as Literal;
+			if (ltTab == null)
 				return;
 
 			bool active = string.Equals(rowView["IdTab"].ToString(), urlPars.IdTab, StringComparison.CurrentCultureIgnoreCase);
 
-			plTab.Text = string.Format(@"<li {0}><a href=""MainFrame.aspx?IdTab={1}&PgUrl={2}&{3}&{4}&{5}"">{6}</a></li>",
+			ltTab.Text = string.Format(@"<li {0}><a href=""MainFrame.aspx?IdTab={1}&PgUrl={2}&{3}&{4}&{5}"">{6}</a></li>",
 			    active ? "class=\"active\"" : null,
 				rowView["IdTab"],
 				rowView["DefaultPage"],
@@ -647,13 +647,13 @@ namespace cz.belletix.isor.Frame
 			urlPars.ClientSubmitTime = Request["ClientTime"];
 			if (urlPars.PgUrl.Length == 0)
 			{
-				string ignore;
-				urlPars.PgUrl = TabDefaultPage(urlPars.IdTab, out ignore);
+				string urlParams;
+				urlPars.PgUrl = TabDefaultPage(urlPars.IdTab, out urlParams);
 
-				if (ignore.Length > 0)
+				if (urlParams.Length > 0)
 				{
 					string[] pars;
-					string[] s = ignore.Split('&');
+					string[] s = urlParams.Split('&');
 					foreach (string v in s)
 					{
 						pars = v.Split('=');
@@ -904,20 +904,20 @@ namespace cz.belletix.isor.Frame
 		/// <returns></returns>
 		protected bool ExistRegistrSmluvInLMGroup(DBLib db, int aIdFolder)
 		{
-			DataTable stempTable = new DataTable();
+			DataTable approvalProcedures = new DataTable();
 			long idApprovalProcedure;
 			ParameterCollection pm;
 			string AND_REGISTR_SMLUV = "";
 
 			pm = new ParameterCollection(db);
 			pm.AddLong("IDFOLDER", aIdFolder);
-			db.FillDataTable(stempTable,
+			db.FillDataTable(approvalProcedures,
 							@"SELECT IDAPPROVALPROCEDURE 
                                      FROM RM_APPROVALPROCEDURE 
                                      WHERE IDFOLDER = @IDFOLDER AND IDAPPROVALPROCEDURETYPE = 11101 
                                      ORDER BY CREATEDAT DESC",
 							pm);
-			idApprovalProcedure = stempTable.Rows.Count > 0 ? Convert.ToInt64(stempTable.Rows[0]["IDAPPROVALPROCEDURE"]) : Int64.MinValue;
+			idApprovalProcedure = approvalProcedures.Rows.Count > 0 ? Convert.ToInt64(approvalProcedures.Rows[0]["IDAPPROVALPROCEDURE"]) : Int64.MinValue;
 
 			pm = new ParameterCollection(db);
 			pm.AddLong("IDF", aIdFolder);

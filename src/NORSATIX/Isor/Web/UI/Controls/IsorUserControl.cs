@@ -42,11 +42,11 @@ namespace NORSATIX.Isor.Web.UI.Controls
         {
             var currentType = GetType();
             var assembly = currentType.BaseType.Assembly;
-            var resrouceNameAttributes = assembly.GetCustomAttributes(typeof(ResourceNameAttribute), false);
-            if (resrouceNameAttributes.Length > 0)
+            var resourceNameAttributes = assembly.GetCustomAttributes(typeof(ResourceNameAttribute), false);
+            if (resourceNameAttributes.Length > 0)
             {
-                var resrouceNameAttribute = resrouceNameAttributes[0] as ResourceNameAttribute;
-                var resourceManager = new ResourceManager(resrouceNameAttribute.Name, assembly);
+                var resourceNameAttribute = resourceNameAttributes[0] as ResourceNameAttribute;
+                var resourceManager = new ResourceManager(resourceNameAttribute.Name, assembly);
                 return resourceManager.GetString(key);
             }
             return string.Empty;
