@@ -850,7 +850,7 @@ namespace cz.belletix.isor.Frame
 			int partnerType = Convert.ToInt32(dr["IdPartnerType"]);
 			object partnerType2 = dr["IdPartnerType2"];
 
-			bool isNaturalPerson = (partnerType == 2) || (partnerType == 4 && partnerType2 != DBNull.Value && Convert.ToInt32(partnerType2) == 2);
+			bool isNaturalPerson = (partnerType == CITIZEN) || (partnerType == SUBJECTDIRECTORY && partnerType2 != DBNull.Value && Convert.ToInt32(partnerType2) == CITIZEN);
 
 			if (!isNaturalPerson)
 			{
@@ -1018,7 +1018,7 @@ namespace cz.belletix.isor.Frame
 			}
 
 			//nejdrive schovam kde je treba
-			for (int i = 1; i <= 5; i++)
+			for (int i = 1; i <= History.MaxItems; i++)
 			{
 				pnHistory.FindControl("hl_history_" + i).Visible = false;
 			}

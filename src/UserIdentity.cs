@@ -32,7 +32,7 @@ namespace cz.belletix.isor.Frame
 		{
 			this.ticket = ticket;
 
-			string[] data = ticket.UserData.Split(',');
+			string[] data = ticket.UserData.Split(Authentication.SplitChar);
 			IdUser = Convert.ToInt32(data[0]);
 			LangCode = data[1];
 			IdDateFormat = Convert.ToInt32(data[2]);
