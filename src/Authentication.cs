@@ -119,8 +119,7 @@ namespace cz.belletix.isor.Frame
         public static void RedirectFromLoginPage(HttpContext ctx,
             string defaultPage)
         {
-            object retUrlObj = ctx.Request.Params["ReturnUrl"];
-            string retUrl = retUrlObj != null ? retUrlObj.ToString() : null;
+            string retUrl = ctx.Request.Params["ReturnUrl"];
             ctx.Response.Redirect(IsLocalUrl(retUrl) ? retUrl : defaultPage, false);
         }
 

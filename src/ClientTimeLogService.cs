@@ -29,7 +29,7 @@ namespace cz.belletix.isor.Frame
                 DateTime d = new DateTime(Convert.ToInt32(timeParts[0]),Convert.ToInt32(timeParts[1]),Convert.ToInt32(timeParts[2]), 
                                             Convert.ToInt32(timeParts[3]), Convert.ToInt32(timeParts[4]), Convert.ToInt32(timeParts[5]));
 
-                long id = cz.belletix.isor.Frame.PerformanceLog.SaveClientResponse(Db.GetConnectionDB(), Convert.ToInt64(mIdLog), d);
+                long id = PerformanceLog.SaveClientResponse(Db.GetConnectionDB(), Convert.ToInt64(mIdLog), d);
                 context.Response.Write(id == Convert.ToInt64(mIdLog) ? "Y" : "N");
             }
             catch

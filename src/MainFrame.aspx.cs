@@ -349,7 +349,7 @@ namespace cz.belletix.isor.Frame
 				Response.Redirect( o.ToString(), false );
 		}
 
-		public new const string Name = "MainFrame.aspx";
+		public const string Name = "MainFrame.aspx";
 
 		public MainFrame()
 		{
@@ -359,7 +359,7 @@ namespace cz.belletix.isor.Frame
 
 			// pokud uzivatel neni aut., chovam se jako by byl z offline stranky
 			if (UserIdentity.Current == null)
-				cz.belletix.isor.Frame.WebFormLoginAut.LogInUser(this);
+				WebFormLoginAut.LogInUser(this);
 		}
 
 		public static string PgUrl
@@ -417,7 +417,7 @@ namespace cz.belletix.isor.Frame
 
 		//.............................................................
 
-		public new void AsyncAlert(string text)
+		public void AsyncAlert(string text)
 		{
 			MasterPage().AsyncAlert(text);
 		}
@@ -530,7 +530,7 @@ namespace cz.belletix.isor.Frame
 				Div_Frame.Controls.Add( b );
 
 				//nacte userControlu starajici se o ukladani scrollLeft a Top
-				System.Web.UI.Control ctrl = ( System.Web.UI.Control ) LoadControl( Request.ApplicationPath+ "/app/SaveScroll.ascx" );
+				System.Web.UI.Control ctrl = LoadControl( Request.ApplicationPath+ "/app/SaveScroll.ascx" );
 				ctrl.ID = "SaveScroll";
 				Div_Scroll.Controls.Add( ctrl );
 			}

@@ -394,7 +394,7 @@ namespace cz.belletix.isor.Frame
 		public int IsAllowedPage(string pageUrl)
 		{
 			if (UserIdentity.Current == null)
-				return (-1);
+				return -1;
 
 			DataTable dt = UserRightsDb.GetUserAllowedPages(Db.GetConnectionDB(), UserIdentity.Current.IdUser);
 
@@ -407,7 +407,7 @@ namespace cz.belletix.isor.Frame
 				return Convert.ToInt32(foundRows[0]["IdForm"]);
 			}
 			else
-				return (-1);
+				return -1;
 		}
 
 		public void ShowIdentForm(int idForm, string tooltip)
@@ -734,7 +734,7 @@ namespace cz.belletix.isor.Frame
 						IdSelPartner = idPartner;
 					if (drFolder["FolderTypeCode"].ToString() == "APPROVALFILE_CORP")
 					{
-						string CorpLMGroupTitle = GetLMGroupTitle(Db.GetConnectionDB(), Convert.ToInt32(idFolder));
+						string CorpLMGroupTitle = GetLMGroupTitle(Db.GetConnectionDB(), idFolder);
 
 						if (!string.IsNullOrEmpty(CorpLMGroupTitle))
 						{
@@ -882,18 +882,14 @@ namespace cz.belletix.isor.Frame
 		{
 			string sqlString = string.Format(@"SELECT rm_folder_pkg.GetCorpLMGroupTitle({0}) from dual", idFolder.ToString());
 
-			string result = db.GetResult(sqlString, null);
-
-			return result;
+			return db.GetResult(sqlString, null);
 		}
 
 		protected string GetPartnerOkec(DBLib db, int idPartner)
 		{
 			string sqlString = string.Format(@"SELECT rm_dtutils_pkg.GetNewestOKEC({0}) from dual", idPartner.ToString());
 
-			string result = db.GetResult(sqlString, null);
-
-			return result;
+			return db.GetResult(sqlString, null);
 		}
 
 		/// <summary>

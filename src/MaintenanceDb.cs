@@ -14,8 +14,7 @@ namespace cz.belletix.isor.Frame
 
 		public void ShowMaintenance(DBLib DB, string PgUrl)
 		{
-			bool inMaintenance = this.IsInMaintenance(DB);
-			if (inMaintenance)
+			if (this.IsInMaintenance(DB))
 			{
 				HttpContext.Current.Session.Add("Upgrade_Reason", reason);
 				HttpContext.Current.Session.Add("Upgrade_SettedBy", user);

@@ -104,7 +104,7 @@ namespace cz.belletix.isor.Frame
 				try
 				{
 					object userIdentity = HttpContext.Current.User.Identity;
-					if ((!(userIdentity is IUserIdentity)))
+					if (!(userIdentity is IUserIdentity))
 						WebFormLoginAut.LogInUser();
 
 					userIdentity = HttpContext.Current.User.Identity;
