@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Frame.Tests
 {
-	/// <summary>The jobs of the started frame, over HTTP as a browser uses them.</summary>
+	/// <summary>The started frame, used over HTTP as a browser uses it.</summary>
 	public class FrameTests : IClassFixture<ProbeModule>
 	{
 		private const string Frame = "/frame/app/MainFrame.aspx";
